@@ -37,10 +37,10 @@ namespace Free
             if (string.IsNullOrEmpty(file_name) || !File.Exists(file_name))
                 throw new Exception("File " + file_name + " is not found!");
 
-            // Starts a new instance of the application from its COM class id. The instance is
+            // Starts a new instance of the application. The instance is
             // stored in a static field and must be released by Close_If_Open, or the process keeps
             // running.
-            _Xls_App = (Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+            _Xls_App = new Excel.Application();
             if (_Xls_App == null)
                 throw new Exception("Excel is not properly installed!");
 
@@ -209,17 +209,17 @@ namespace Free
             {
                 // Releases from the innermost object out to the application, so no child reference
                 // is left holding the instance open after the application is released.
-                if (_Xls_Range != null)
+                if (_Xls_Range != null && Marshal.IsComObject(_Xls_Range))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Range);
-                if (_Xls_Sheet != null)
+                if (_Xls_Sheet != null && Marshal.IsComObject(_Xls_Sheet))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Sheet);
-                if (_Xls_Sheets != null)
+                if (_Xls_Sheets != null && Marshal.IsComObject(_Xls_Sheets))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Sheets);
-                if (_Xls_Book != null)
+                if (_Xls_Book != null && Marshal.IsComObject(_Xls_Book))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Book);
-                if (_Xls_Books != null)
+                if (_Xls_Books != null && Marshal.IsComObject(_Xls_Books))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Books);
-                if (_Xls_App != null)
+                if (_Xls_App != null && Marshal.IsComObject(_Xls_App))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_App);
 
                 // Clearing the fields makes the next read call open its file again instead of
@@ -255,7 +255,7 @@ namespace Free
             // Unlike Open_Excel_File, this reuses an existing application instance instead of
             // always creating a new one.
             if (_Xls_App == null)
-                _Xls_App = (Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                _Xls_App = new Excel.Application();
             if (_Xls_App == null)
                 throw new Exception("Excel is not properly installed!!");
 
@@ -298,7 +298,7 @@ namespace Free
                                                                                                     int column_width = 10)
         {
             if (_Xls_App == null)
-                _Xls_App = (Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046")));
+                _Xls_App = new Excel.Application();
             if (_Xls_App == null)
                 throw new Exception("Excel is not properly installed!!");
 
@@ -424,10 +424,9 @@ namespace Free
             // row_count 1 give the range "C2" to "D2".
             string rangeEnd = From_Cell_To_Name(row + row_count - 1, column + column_count - 1);
             Excel.Range range = worksheet.get_Range(rangeStart, rangeEnd);
-            // A 1x1 block is left unmerged. Merge(true) merges each row of the block separately
-            // rather than the block as one cell.
+            // A 1x1 block is left unmerged. Merge(false) merges the whole block into one cell.
             if (column_count > 1 || row_count > 1)
-                range.Merge(true);
+                range.Merge(false);
             range.HorizontalAlignment = h_alignment;
             range.VerticalAlignment = v_alignment;
             range.Font.Italic = font_italic;
@@ -452,7 +451,7 @@ namespace Free
             if (range != null)
             {
                 if (column_count > 1 || row_count > 1)
-                    range.Merge(true);
+                    range.Merge(false);
             }
         }
     }
