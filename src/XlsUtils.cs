@@ -37,9 +37,10 @@ namespace Free
             if (string.IsNullOrEmpty(file_name) || !File.Exists(file_name))
                 throw new Exception("File " + file_name + " is not found!");
 
-            // Starts a new instance of the application. The instance is
-            // stored in a static field and must be released by Close_If_Open, or the process keeps
-            // running.
+            // Releases whatever an earlier call left open, then starts a new instance of the
+            // application. The instance is stored in a static field and must be released by
+            // Close_If_Open, or the process keeps running.
+            Close_If_Open();
             _Xls_App = new Excel.Application();
             if (_Xls_App == null)
                 throw new Exception("Excel is not properly installed!");
@@ -193,12 +194,13 @@ namespace Free
 
         public static void Close_If_Open()
         {
-            // If Close or Quit throws, the return in the catch still lets the finally block
-            // release every COM object and clear the fields.
+            // Closes the workbook without saving, so no unseen save prompt waits. If Close or Quit
+            // throws, the return in the catch still lets the finally block release every COM object
+            // and clear the fields.
             try
             {
                 if (_Xls_Book != null)
-                    _Xls_Book.Close(Type.Missing, Type.Missing, Type.Missing);
+                    _Xls_Book.Close(false, Type.Missing, Type.Missing);
 
                 if (_Xls_App != null)
                     _Xls_App.Quit();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using ClosedXML.Excel;
 using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Free.Tests {
    /// <summary>
@@ -56,6 +57,12 @@ namespace Free.Tests {
          Assert.Equal("File " + missing + " is not found!", Assert.Throws<Exception>(() => XlsUtils.Sheet_Count(missing)).Message);
          string text = Path.Combine(_folder, "text.xlsx");
          File.WriteAllText(text, "no workbook");
+         Assert.Equal(0, XlsUtils.Sheet_Count(text));
+
+         // Opening again releases the instance that the last open left.
+         Excel.Application first = XlsUtils.Open_Excel_File(file);
+         XlsUtils.Open_Excel_File(text);
+         Assert.Equal(0, first.Workbooks.Count);
          Assert.Equal(0, XlsUtils.Sheet_Count(text));
       }
 
