@@ -344,7 +344,6 @@ namespace Free
                 return;
 
             int col = start_column;
-            int count = fields.Length;
             foreach (string item in fields)
             {
                 Write_Cell_By_Cell(worksheet, row, col, item);
@@ -382,14 +381,12 @@ namespace Free
             if (worksheet == null)
                 return;
 
-            int col = start_column;
+            Write_Cell_By_Cell(worksheet, row, start_column, field);
+
             // The start and end columns are the same, so the styled range is always the single
             // cell just written.
-            int col2 = start_column;
-            Write_Cell_By_Cell(worksheet, row, col, field);
-
             string rangeStart = From_Cell_To_Name(row, start_column);
-            string rangeEnd = From_Cell_To_Name(row, col2);
+            string rangeEnd = From_Cell_To_Name(row, start_column);
             Excel.Range range = worksheet.get_Range(rangeStart, rangeEnd);
             range.HorizontalAlignment = h_alignment;
             range.VerticalAlignment = v_alignment;
