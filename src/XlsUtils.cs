@@ -165,22 +165,22 @@ namespace Free
         public static string From_Cell_To_Name(int col_number)
         {
             // Builds the letter name of a 1-based column from the character codes 'A' (65) through
-            // 'Z' (90). For example, 28 gives num 1 ('B') and size (28-1)/26 = 1, then num 0
+            // 'Z' (90). For example, 28 gives letter 1 ('B') and rest (28-1)/26 = 1, then letter 0
             // ('A'), so the result is "AB". Column 26 gives "Z", and zero or a negative number
             // gives an empty string.
-            int col_start = 65;
-            int col_all = 90 - col_start + 1;
-            int size = col_number;
-            string text = string.Empty;
-            while (size > 0)
+            int col_start = 'A';
+            int col_all = 'Z' - col_start + 1;
+            int rest = col_number;
+            string name = string.Empty;
+            while (rest > 0)
             {
-                int num = (size - 1) % col_all;
-                text = Convert.ToChar(col_start + num).ToString() + text;
-                // Subtracting num before dividing handles the lack of a zero digit in column
+                int letter = (rest - 1) % col_all;
+                name = Convert.ToChar(col_start + letter).ToString() + name;
+                // Subtracting letter before dividing handles the lack of a zero digit in column
                 // letters, so 26 stays "Z" rather than becoming "AZ".
-                size = (size - num) / col_all;
+                rest = (rest - letter) / col_all;
             }
-            return text;
+            return name;
         }
 
         public static void Write_Cell_By_Cell(Excel.Worksheet worksheet, int row, int column, string data)
