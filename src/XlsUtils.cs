@@ -212,17 +212,17 @@ namespace Free
                 // Releases from the innermost object out to the application, so no child reference
                 // is left holding the instance open after the application is released.
                 if (_Xls_Range != null && Marshal.IsComObject(_Xls_Range))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Range);
+                    Marshal.ReleaseComObject(_Xls_Range);
                 if (_Xls_Sheet != null && Marshal.IsComObject(_Xls_Sheet))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Sheet);
+                    Marshal.ReleaseComObject(_Xls_Sheet);
                 if (_Xls_Sheets != null && Marshal.IsComObject(_Xls_Sheets))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Sheets);
+                    Marshal.ReleaseComObject(_Xls_Sheets);
                 if (_Xls_Book != null && Marshal.IsComObject(_Xls_Book))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Book);
+                    Marshal.ReleaseComObject(_Xls_Book);
                 if (_Xls_Books != null && Marshal.IsComObject(_Xls_Books))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_Books);
+                    Marshal.ReleaseComObject(_Xls_Books);
                 if (_Xls_App != null && Marshal.IsComObject(_Xls_App))
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_Xls_App);
+                    Marshal.ReleaseComObject(_Xls_App);
 
                 // Clearing the fields makes the next read call open its file again instead of
                 // reusing released objects.
