@@ -44,9 +44,9 @@ namespace Free.ExpressionEvaluation {
          
          // A shallow copy: handlers cannot replace the caller's array slots, but mutable elements
          // are still shared.
-         object[] o = new object[_parameters.Length];
-         Array.Copy(_parameters, o, o.Length);
-         return o;
+         object[] copy = new object[_parameters.Length];
+         Array.Copy(_parameters, copy, copy.Length);
+         return copy;
       }
 
    }
